@@ -46,7 +46,7 @@ namespace Tool_Check_DokID_Partner
 
                 // The first 22 characters of the file name are the document ID, and the metadata
                 // file is that prefix plus ".json". Shorter names throw here.
-                string json = File.ReadAllText(Settings.Default.Path + "\\" + file.Name.Substring(0, 22) + ".json");
+                string json = File.ReadAllText(Path.Combine(Settings.Default.Path, file.Name.Substring(0, 22) + ".json"));
                 dref = JsonConvert.DeserializeObject<OnBaseDokument>(json);
 
 
