@@ -10,9 +10,6 @@ import sqlite3
 import struct
 import sys
 
-PACKET_SIZE = 4096
-
-
 def receive(conn, count):
     data = b''
     while len(data) < count:
@@ -32,11 +29,8 @@ def read_message(conn):
             return kind, body
 
 
-def send(conn, body):
-    for start in range(0, max(len(body), 1), PACKET_SIZE - 8):
-        chunk = body[start:start + PACKET_SIZE - 8]
-        last = start + PACKET_SIZE - 8 >= len(body)
-        conn.sendall(struct.pack('>BBHHBB', 0x04, last, len(chunk) + 8, 0, 1, 0) + chunk)
+def send(conn, body):  # one packet: this caller's answers are far below the packet size
+    conn.sendall(struct.pack('>BBHHBB', 0x04, 0x01, len(body) + 8, 0, 1, 0) + body)
 
 
 def b_varchar(text):
