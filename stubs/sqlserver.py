@@ -10,6 +10,7 @@ import sqlite3
 import struct
 import sys
 
+
 def receive(conn, count):
     data = b''
     while len(data) < count:
