@@ -40,8 +40,9 @@ namespace Tool_Check_DokID_Partner
             {
                 Logger.Info("File: {0}", file.Name);
                 // This is empty when the lookup failed for any reason, including when there is no
-                // matching row.
+                // matching row. get_bp has logged the error, so the file is skipped, not reported.
                 string bp = get_bp(file.Name);
+                if (bp == "") continue;
                 OnBaseDokument dref = new OnBaseDokument();
 
                 // The first 22 characters of the file name are the document ID, and the metadata
@@ -51,7 +52,7 @@ namespace Tool_Check_DokID_Partner
 
 
                 // A value with more than 8 characters is compared as a person number, and anything
-                // else as a BP number. An empty lookup result lands in the BP branch.
+                // else as a BP number.
                 if (bp.Length > 8)
                 {
                     if (dref.personNummer != bp)

@@ -64,7 +64,6 @@ namespace Tool_Check_DokID_Partner.Tests
 
             Assert.Equivalent(new[]
             {
-                "BP-Nummer stimmt nicht überein: 33333333 !=  offedk0000000000000005.json.pdf",
                 "Personnummer stimmt nicht überein: 999999999 != 123456780 offedk0000000000000004.json.pdf",
                 "earlier finding",
             }, report, strict: true);
