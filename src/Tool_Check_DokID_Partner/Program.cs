@@ -19,7 +19,7 @@ namespace Tool_Check_DokID_Partner
             // Log vorbereiten
             string log = args[0];
             string logsql = args[1];
-            string logfile = args[2];
+            string reportFile = args[2];
             // The first three arguments are required and a missing one throws; the log level is
             // optional and defaults to INFO.
             string loglevel = args.Length > 3 ? args[3] : "INFO";
@@ -60,7 +60,7 @@ namespace Tool_Check_DokID_Partner
                         Logger.Error("Fehler: {0} - {1} - {2}", file.Name, dref.personNummer, bp);
                         // The report is appended to and never truncated, so it collects findings
                         // across runs.
-                        File.AppendAllText(logfile, "Personnummer stimmt nicht überein: " + dref.personNummer + " != " + bp + " " + file.Name + Environment.NewLine);
+                        File.AppendAllText(reportFile, "Personnummer stimmt nicht überein: " + dref.personNummer + " != " + bp + " " + file.Name + Environment.NewLine);
                         Console.WriteLine("Personnummer stimmt nicht überein: " + dref.personNummer + " != " + bp + " " + file.Name);
 
                     }
@@ -69,7 +69,7 @@ namespace Tool_Check_DokID_Partner
                     if (dref.bpNummer != bp)
                     {
                         Logger.Error("Fehler: {0} - {1} - {2}", file.Name, dref.bpNummer, bp);
-                        File.AppendAllText(logfile, "BP-Nummer stimmt nicht überein: " + dref.bpNummer + " != " + bp + " " + file.Name + Environment.NewLine);
+                        File.AppendAllText(reportFile, "BP-Nummer stimmt nicht überein: " + dref.bpNummer + " != " + bp + " " + file.Name + Environment.NewLine);
                         Console.WriteLine("BP-Nummer stimmt nicht überein: " + dref.bpNummer + " != " + bp + " " + file.Name);
 
                     }
@@ -85,9 +85,9 @@ namespace Tool_Check_DokID_Partner
         /// Returns the partner number for the document ID in the first 22 characters, or "" after
         /// logging an error if the query or the cast fails.
         /// </summary>
-        static string get_bp(string str)
+        static string get_bp(string fileName)
         {
-            string dok = str.Substring(0,22);
+            string dok = fileName.Substring(0,22);
             string sql = "SELECT top 1 nrpar00 from dokument where dokumentid=@dokumentid";
             using (SqlConnection conn = new SqlConnection(Settings.Default.Connectionstring))
             using (SqlCommand cmd = new SqlCommand(sql, conn))
