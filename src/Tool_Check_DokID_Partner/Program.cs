@@ -35,7 +35,6 @@ namespace Tool_Check_DokID_Partner
             // found through its 22-character name prefix.
             FileInfo[] files = dInfo.GetFiles("offedk*.json.pdf");
 
-            string outputEvent = "";
             foreach (FileInfo file in files)
             {
                 Logger.Info("File: {0}", file.Name);
@@ -43,12 +42,11 @@ namespace Tool_Check_DokID_Partner
                 // matching row. get_bp has logged the error, so the file is skipped, not reported.
                 string bp = get_bp(file.Name);
                 if (bp == "") continue;
-                OnBaseDokument dref = new OnBaseDokument();
 
                 // The first 22 characters of the file name are the document ID, and the metadata
                 // file is that prefix plus ".json". Shorter names throw here.
                 string json = File.ReadAllText(Path.Combine(Settings.Default.Path, file.Name.Substring(0, 22) + ".json"));
-                dref = JsonConvert.DeserializeObject<OnBaseDokument>(json);
+                OnBaseDokument dref = JsonConvert.DeserializeObject<OnBaseDokument>(json);
 
 
                 // A value with more than 8 characters is compared as a person number, and anything
